@@ -178,7 +178,7 @@ namespace Sage.Business.Shared
 
         if (outputParams.Contains("XmlNodesProcessed"))
         {
-          sRet = (string)outputParams["XmlNodesProcessed"];
+          sRet += (string)outputParams["XmlNodesProcessed"];
         }
       }
 			
@@ -240,7 +240,7 @@ namespace Sage.Business.Shared
 
         if (outputParams.Contains("XmlNodesProcessed"))
         {
-          sRet = (string)outputParams["XmlNodesProcessed"];
+          sRet += (string)outputParams["XmlNodesProcessed"];
         }
       }
 			
