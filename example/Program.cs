@@ -40,7 +40,8 @@ namespace Sage.Business.Shared.Example
 
     /// <summary>
     /// The service DataFile. Load reads the DataSet of the data file into the working set under the
-    /// DataSet's name; Save writes the DataSet named by the input parameter DataSetName back to the file.
+    /// DataSet's name; Save writes the DataSet named by the input parameter DataSetName, with its
+    /// schema, back to the file.
     /// </summary>
     public class DataFileService : AgentFactory
     {
@@ -76,7 +77,7 @@ namespace Sage.Business.Shared.Example
                 if (this.save)
                 {
                     DataSet dataSet = (DataSet)this.workingSet.GetValue((string)this.workingSet.GetValue("DataSetName"));
-                    dataSet.WriteXml(this.path);
+                    dataSet.WriteXml(this.path, XmlWriteMode.WriteSchema);
                 }
                 else
                 {

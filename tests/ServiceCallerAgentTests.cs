@@ -75,16 +75,19 @@ namespace Sage.Business.Shared.Tests
             agent.InputParamNames.Add("Wanted");
             agent.ConditionalReturnParamName = "Status";
             agent.ConditionSuccessValue = "ok";
-            agent.OnSuccess.Service = "Approval";
-            agent.OnSuccess.Command = "Approve";
 
             WorkingSet workingSet = new WorkingSet();
             workingSet.SetValue("Wanted", "bad");
             agent.Activate(workingSet);
+            workingSet.SetValue("Wanted", "ok");
+            agent.Activate(workingSet);
             Assert.Empty(calls);
 
+            agent.OnSuccess.Service = "Approval";
+            agent.OnSuccess.Command = "Approve";
             agent.OnFailure.Service = "Approval";
             agent.OnFailure.Command = "Reject";
+            workingSet.SetValue("Wanted", "bad");
             agent.Activate(workingSet);
             workingSet.SetValue("Wanted", "OK");
             agent.Activate(workingSet);

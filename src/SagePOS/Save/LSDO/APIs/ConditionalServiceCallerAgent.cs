@@ -40,7 +40,10 @@ namespace Sage.Business.Shared
 
 			if (MeetsConditions())				// do we meet our triggering conditions to fire?
 			{
-				OnSuccess.Activate(workingSet);
+				if ((this._successAgent != null && OnSuccess.Service.Length > 0) || OnSuccess.WorkingSetServiceKey.Length > 0)
+				{
+					OnSuccess.Activate(workingSet);
+				}
 			}
 			else
 			{
