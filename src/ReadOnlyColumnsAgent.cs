@@ -39,9 +39,9 @@ namespace Sage.Business.Shared
 
             if (table != null)
             {
-                foreach (String se in _scReadOnlyColumns)
+                foreach (String columnName in _scReadOnlyColumns)
                 {
-                    table.Columns[se].ReadOnly = true;
+                    table.Columns[columnName].ReadOnly = true;
                 }
             }
         }

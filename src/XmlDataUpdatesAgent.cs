@@ -161,11 +161,11 @@ namespace Sage.Business.Shared
           throw new XmlException("The UpdateRows node is missing the required GetCommand");
         }
 
-        XmlNode updateCommandNodes = n.SelectSingleNode(@"./UpdateCommand");
-        if (updateCommandNodes != null)
+        XmlNode updateCommandNode = n.SelectSingleNode(@"./UpdateCommand");
+        if (updateCommandNode != null)
         {
           // the UpdateCommand node is required
-          ParseCommand(updateCommandNodes, inputParams, "UpdateDataForXmlUpdate");
+          ParseCommand(updateCommandNode, inputParams, "UpdateDataForXmlUpdate");
         }
         else
         {
@@ -173,8 +173,8 @@ namespace Sage.Business.Shared
           throw new XmlException("The UpdateRows node is missing the required UpdateCommand");
         }
 
-        EntityService charitiesService = new EntityService(EntityService.GetDefaultConnection(this.workingSet));
-        Hashtable outputParams = charitiesService.ExecuteAndReturn("SharedBusinessCommands:UpdateRowsFromXml" + CommandSuffix, inputParams, new string[] { "XmlNodesProcessed" });
+        EntityService entityService = new EntityService(EntityService.GetDefaultConnection(this.workingSet));
+        Hashtable outputParams = entityService.ExecuteAndReturn("SharedBusinessCommands:UpdateRowsFromXml" + CommandSuffix, inputParams, new string[] { "XmlNodesProcessed" });
 
         if (outputParams.Contains("XmlNodesProcessed"))
         {
@@ -223,11 +223,11 @@ namespace Sage.Business.Shared
           throw new XmlException("The InsertRows node is missing the required GetCommand element");
         }
 
-        XmlNode updateCommandNodes = n.SelectSingleNode(@"./UpdateCommand");
-        if (updateCommandNodes != null)
+        XmlNode updateCommandNode = n.SelectSingleNode(@"./UpdateCommand");
+        if (updateCommandNode != null)
         {
           // the UpdateCommand node is required
-          ParseCommand(updateCommandNodes, inputParams, "UpdateDataForXmlInsert");
+          ParseCommand(updateCommandNode, inputParams, "UpdateDataForXmlInsert");
         }
         else
         {
@@ -235,8 +235,8 @@ namespace Sage.Business.Shared
           throw new XmlException("The InsertRows node is missing the required UpdateCommand element");
         }
 
-        EntityService charitiesService = new EntityService(EntityService.GetDefaultConnection(this.workingSet));
-        Hashtable outputParams = charitiesService.ExecuteAndReturn("SharedBusinessCommands:InsertRowsFromXml" + CommandSuffix, inputParams, new string[] { "XmlNodesProcessed" });
+        EntityService entityService = new EntityService(EntityService.GetDefaultConnection(this.workingSet));
+        Hashtable outputParams = entityService.ExecuteAndReturn("SharedBusinessCommands:InsertRowsFromXml" + CommandSuffix, inputParams, new string[] { "XmlNodesProcessed" });
 
         if (outputParams.Contains("XmlNodesProcessed"))
         {
